@@ -1,0 +1,15 @@
+using BlazorApp4.Models.AddressLookup;
+using Refit;
+
+namespace BlazorApp4.Client
+{
+    /// <summary>
+    /// Postcode address lookup webhook.
+    /// </summary>
+    public interface IAddressLookup
+    {
+        [Get("/Connectivity/AddressLookup")]
+        Task<List<VirtualOneAddress>> AddressLookupVirtualOne(string PostCode);
+
+    }
+}

@@ -1,0 +1,20 @@
+using BlazorApp4.Models;
+using BlazorApp4.Models.Pagination;
+using Refit;
+
+namespace BlazorApp4.Client
+{
+    /// <summary>
+    /// Ticket email retrieval and AI reply webhooks.
+    /// </summary>
+    public interface IEmailInterface
+    {
+        [Get("/GetHaloEmails/?TicketId={TicketId}")]
+        Task<EmailContainer> GetEmails(int TicketId, bool fullMessage = false);
+
+        [Post("/GetHaloEmailAIResponse/")]
+        Task<EmailAIResponse> GetAIResponse(int TicketId, int ActionNumber);
+
+
+    }
+}

@@ -1,0 +1,26 @@
+using BlazorApp4.Client.HeaderHandler;
+using Refit;
+
+namespace BlazorApp4.Client
+{
+    /// <summary>
+    /// Builds Refit clients for the workflow webhooks.
+    /// </summary>
+    public class n8nClient
+    {
+        /// <summary>
+        /// Each call creates a new HttpClient; the HMAC header is added only when a value is given.
+        /// </summary>
+        public static T GetClient<T>(string url = "https://api-dev.example/webhook/", string? hmac = null)
+        {
+
+            var _httpClient = RestService.CreateHttpClient(url, new RefitSettings() { });
+            if (!string.IsNullOrWhiteSpace(hmac))
+            {
+                _httpClient.DefaultRequestHeaders.Add("X-Aspire-HMAC", hmac);
+            }
+            return RestService.For<T>(_httpClient);
+        }
+
+    }
+}
