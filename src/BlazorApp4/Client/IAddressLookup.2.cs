@@ -6,7 +6,7 @@ namespace BlazorApp4.Client
     /// <summary>
     /// Postcode address lookup webhook.
     /// </summary>
-    public interface IAddressLookup
+    public partial interface IAddressLookup
     {
         [Get("/Connectivity/AddressLookup")]
         Task<List<VirtualOneAddress>> AddressLookupVirtualOne(string PostCode);

@@ -7,16 +7,13 @@ using System.Threading.Tasks;
 
 namespace BlazorApp4.Client
 {
-    public interface IAddressLookup
+    public partial interface IAddressLookup
     {
         /// <summary>
         /// Exposes the HttpClient that Refit was built with, so callers can reach its base address
         /// and headers.
         /// </summary>
         HttpClient Client { get; }
-
-        [Get("/api/AddressLookup/VirtualOne/{PostCode}")]
-        Task<List<VirtualOneAddress>> AddressLookupVirtualOne(string PostCode);
 
     }
 }

@@ -6,7 +6,7 @@ namespace BlazorApp4.Client
     /// <summary>
     /// Customer onboarding webhooks for sites, mappings, assets and catalogue.
     /// </summary>
-    public interface ICustomerOnboardingClient
+    public partial interface ICustomerOnboardingClient
     {
         [Get("/CustomerOnboarding/GetSites?CustomerId={customerId}")]
         Task<List<Site>> GetSites(int customerId);

@@ -1,5 +1,4 @@
 using BlazorApp4.Models;
-using BlazorApp4.Models.Pagination;
 using Refit;
 
 namespace BlazorApp4.Client

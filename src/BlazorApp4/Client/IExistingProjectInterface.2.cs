@@ -1,6 +1,4 @@
 using BlazorApp4.Models;
-using BlazorApp4.Models.Pagination;
-using BlazorApp4.Models.Webhook;
 using Refit;
 
 namespace BlazorApp4.Client

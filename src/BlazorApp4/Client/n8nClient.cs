@@ -9,12 +9,17 @@ namespace BlazorApp4.Client
     public class n8nClient
     {
         /// <summary>
+        /// The WebhookUrl setting, read at start; when set, it is used in place of each caller's url.
+        /// </summary>
+        public static string? WebhookUrl { get; set; }
+
+        /// <summary>
         /// Each call creates a new HttpClient; the HMAC header is added only when a value is given.
         /// </summary>
         public static T GetClient<T>(string url = "https://api-dev.example/webhook/", string? hmac = null)
         {
 
-            var _httpClient = RestService.CreateHttpClient(url, new RefitSettings() { });
+            var _httpClient = RestService.CreateHttpClient(string.IsNullOrWhiteSpace(WebhookUrl) ? url : WebhookUrl, new RefitSettings() { });
             if (!string.IsNullOrWhiteSpace(hmac))
             {
                 _httpClient.DefaultRequestHeaders.Add("X-Aspire-HMAC", hmac);

@@ -16,7 +16,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System.Text.Json;
 using Microsoft.AspNetCore.Components.Forms;
-using Refit;
 
 namespace BlazorApp4.Pages
 {

@@ -32,7 +32,6 @@ using BlazorApp4.Models;
 #nullable disable
 #nullable restore
 #line 4 "Pages\Tree.razor"
-using BlazorApp4.Resources; 
 
 #line default
 #line hidden
@@ -74,7 +73,6 @@ using Blazor.Diagrams.Core.Models.Base;
 #nullable disable
 #nullable restore
 #line 10 "Pages\Tree.razor"
-using Blazor.Diagrams.Core.Models.Metadata; 
 
 #line default
 #line hidden
@@ -217,7 +215,7 @@ using Blazor.Diagrams.Options;
                         var anchorTo = new SinglePortAnchor(to);
                         var link = Diagram.Links.Add(new LinkModel(anchorTo, anchorFrom));
 
-                        Diagram.Controls.AddFor(link).Add(new RemoveControl());
+                        Diagram.Controls.AddFor(link).Add(new RemoveControl(new global::Blazor.Diagrams.Core.Positions.LinkPathPositionProvider(0.5)));
                         link.Router = new OrthogonalRouter();
                     }
                 }
@@ -233,3 +231,18 @@ using Blazor.Diagrams.Options;
     }
 }
 #pragma warning restore 1591
+namespace __Blazor.BlazorApp4.Pages.Tree
+{
+    #line hidden
+    internal static class TypeInference
+    {
+        public static void CreateCascadingValue_0<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder, int seq, int __seq0, TValue __arg0, int __seq1, global::System.Boolean __arg1, int __seq2, global::Microsoft.AspNetCore.Components.RenderFragment __arg2)
+        {
+        __builder.OpenComponent<global::Microsoft.AspNetCore.Components.CascadingValue<TValue>>(seq);
+        __builder.AddAttribute(__seq0, "Value", __arg0);
+        __builder.AddAttribute(__seq1, "IsFixed", __arg1);
+        __builder.AddAttribute(__seq2, "ChildContent", __arg2);
+        __builder.CloseComponent();
+        }
+    }
+}

@@ -1,5 +1,3 @@
-using BlazorApp4.Models.Entra;
-using BlazorApp4.Models.Microsoft;
 
 namespace BlazorApp4.Models.TeamsChat
 {
