@@ -6,8 +6,10 @@ using System.Text.Json.Nodes;
 
 namespace Webhooks;
 
-public static class WebhookServer
+public static partial class WebhookServer
 {
+    private static readonly JsonNodeOptions CaseInsensitive = new() { PropertyNameCaseInsensitive = true };
+
     public static WebApplication Build(string[] args)
     {
         var builder = WebApplication.CreateBuilder(args);
@@ -17,9 +19,39 @@ public static class WebhookServer
         var app = builder.Build();
         app.UseCors(policy => policy.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod());
 
-        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))).AsObject();
+        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), CaseInsensitive).AsObject();
         var hooks = app.MapGroup("/webhook");
         hooks.MapGet("/", () => "The webhook stand-in is running.");
+        MapCustomerOnboarding(hooks, data);
         return app;
     }
+
+    /// <summary>
+    /// The rows of one table of the data.
+    /// </summary>
+    private static JsonArray Table(JsonObject data, string name) => data[name].AsArray();
+
+    /// <summary>
+    /// The rows whose field equals the given text (compared as text, so 5 and "5" match).
+    /// </summary>
+    private static IEnumerable<JsonNode> Where(JsonObject data, string table, string field, string value) =>
+        Table(data, table).Where(row => row[field]?.ToString() == value);
+
+    private static string Query(HttpRequest request, string name) => request.Query[name].ToString();
+
+    /// <summary>
+    /// A new row that can go into the data: the request's JSON body, with names matched in any case.
+    /// </summary>
+    private static async Task<JsonObject> Body(HttpRequest request)
+    {
+        using var reader = new StreamReader(request.Body);
+        return JsonNode.Parse(await reader.ReadToEndAsync(), CaseInsensitive).AsObject();
+    }
+
+    private static int NextId(JsonObject data, string table, string field) =>
+        Table(data, table).Select(row => (int)row[field]).DefaultIfEmpty(0).Max() + 1;
+
+    private static IResult Json(object value) => Results.Text(value is JsonNode node ? node.ToJsonString() : System.Text.Json.JsonSerializer.Serialize(value), "application/json");
+
+    private static IResult Rows(IEnumerable<JsonNode> rows) => Json(new JsonArray(rows.Select(row => row.DeepClone()).ToArray()));
 }

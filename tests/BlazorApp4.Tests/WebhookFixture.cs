@@ -36,4 +36,23 @@ public abstract class PageTest : BunitContext
         Services.AddBlazorDragDrop();
         Services.AddScoped(_ => new HttpClient());
     }
+
+    /// <summary>
+    /// Waits for the page's webhook calls to land and the assertion to hold.
+    /// </summary>
+    protected static void Until<T>(IRenderedComponent<T> page, Action assertion) where T : Microsoft.AspNetCore.Components.IComponent =>
+        page.WaitForAssertion(assertion, TimeSpan.FromSeconds(10));
+
+    /// <summary>
+    /// Waits until the page stops re-rendering, so that a click reaches the handlers of its last render.
+    /// </summary>
+    protected static void Settle<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        int renders;
+        do
+        {
+            renders = page.RenderCount;
+            Thread.Sleep(100);
+        } while (renders != page.RenderCount);
+    }
 }

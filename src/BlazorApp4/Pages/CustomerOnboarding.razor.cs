@@ -469,10 +469,12 @@ namespace BlazorApp4.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            GetSites();
             GetCustomerInfo(CustomerId);
             GetServiceCatalogue();
-            InitialiseMappingTiles();
+            // The tiles count the sites, so both are loaded before the first count.
+            sites = await client.GetSites(CustomerId);
+            loadingSites = false;
+            await InitialiseMappingTiles();
             await OnSiteSelected(0);
         }
 
@@ -506,7 +508,7 @@ namespace BlazorApp4.Pages
         }
 
 
-        private async void InitialiseMappingTiles()
+        private async Task InitialiseMappingTiles()
         {
             mappingTiles = await client.GetMappingTypes();
             loadingTiles = false;
@@ -659,8 +661,8 @@ namespace BlazorApp4.Pages
             var newMappingRecord = new NewMapping
             {
                 CustomerId = CustomerId,
-                SiteId = newMapping.SiteId,
-                AssetType = newMapping.AssetType,
+                SiteId = editingMapping.SiteId,
+                AssetType = editingMapping.AssetType,
                 Value = editingMapping.MappingValue,
                 RequiresCreation = (editingMapping.MappingValue == "")
             };

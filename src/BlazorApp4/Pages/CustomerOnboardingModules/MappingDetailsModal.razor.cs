@@ -1,4 +1,5 @@
 using BlazorBootstrap;
+using BlazorApp4.Client;
 using BlazorApp4.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -36,6 +37,7 @@ namespace BlazorApp4.Pages.CustomerOnboardingModules
         /// </summary>
         bool savingMapping { get; set; } = false; // determines if should show x 
         [Inject] private IJSRuntime JSRuntime { get; set; } = default!; // implementation required for opening a link with Open Link config
+        private ICustomerOnboardingClient client = n8nClient.GetClient<ICustomerOnboardingClient>("https://api-dev.onboarding.example/webhook/", null);
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -122,7 +124,7 @@ namespace BlazorApp4.Pages.CustomerOnboardingModules
                         builder.AddComponentParameter(46, "Color", ButtonColor.Danger);
                         builder.AddComponentParameter(47, "Size", ButtonSize.Small);
                         // The list is a List that is also enumerated during render. Removal runs
-                        // after the 500 ms await, outside the render loop, so enumeration is not
+                        // after the webhook answers, outside the render loop, so enumeration is not
                         // interrupted.
                         builder.AddComponentParameter(48, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteMapping(mapping)));
                         builder.AddComponentParameter(49, "ChildContent", new RenderFragment(content => content.AddContent(50, "Delete")));
@@ -168,31 +170,25 @@ namespace BlazorApp4.Pages.CustomerOnboardingModules
 
         private async Task OpenAddMappingModal()
         {
-            // Assigning a [Parameter] inside the child replaces only this component's copy. The
-            // parent keeps its own value and can overwrite this one on its next render. Id 0 marks
-            // the mapping as new, and the name defaults to the type's name.
-            newMapping = new Mapping()
-            {
-                Id = 0,
-                SiteId = selectedSiteId,
-                AssetType = selectedMappingType.MapsToAssetType,
-                MappingName = selectedMappingType.Name,
-                MappingValue = ""
-            };
+            // The parent's own mapping object is filled in place, so the add modal bound to it sees
+            // it. Id 0 marks the mapping as new, and the name defaults to the type's name.
+            ResetNewMapping();
             await addMappingModal.ShowAsync();
         }
 
         private async Task OpenAddMappingFromDropdownModal()
         {
-            newMapping = new Mapping()
-            {
-                Id = 0,
-                SiteId = selectedSiteId,
-                AssetType = selectedMappingType.MapsToAssetType,
-                MappingName = selectedMappingType.Name,
-                MappingValue = ""
-            };
+            ResetNewMapping();
             await addMappingFromDropdownModal.ShowAsync();
+        }
+
+        private void ResetNewMapping()
+        {
+            newMapping.Id = 0;
+            newMapping.SiteId = selectedSiteId;
+            newMapping.AssetType = selectedMappingType.MapsToAssetType;
+            newMapping.MappingName = selectedMappingType.Name;
+            newMapping.MappingValue = "";
         }
 
         /// <summary>
@@ -226,26 +222,29 @@ namespace BlazorApp4.Pages.CustomerOnboardingModules
         /// </summary>
         private async void OpenEditMappingModal(Mapping mapping)
         {
-            // A copy is made so edits in the form do not change the row until the parent applies
-            // them. As with newMapping, the assignment stays local to this component.
-            editingMapping = new Mapping()
-            {
-                Id = mapping.Id,
-                MappingName = mapping.MappingName,
-                MappingValue = mapping.MappingValue,
-                SiteId = mapping.SiteId,
-                AssetType = mapping.AssetType
-            };
+            // The row is copied into the parent's editing mapping, which the edit modal is bound
+            // to, so edits in the form do not change the row until the parent applies them.
+            editingMapping.Id = mapping.Id;
+            editingMapping.MappingName = mapping.MappingName;
+            editingMapping.MappingValue = mapping.MappingValue;
+            editingMapping.SiteId = mapping.SiteId;
+            editingMapping.AssetType = mapping.AssetType;
             await (editMappingModal).ShowAsync();
         }
 
         private async Task DeleteMapping(Mapping mapping)
         {
-            // Simulate async deletion delay
-            await Task.Delay(500);
+            var result = await client.DeleteMapping(System.Text.Json.JsonSerializer.Serialize(mapping));
 
-            // Remove the mapping from the list
-            mappings.Remove(mapping);
+            // Remove the mapping from the list once the webhook has removed it
+            if (result.IsSuccessStatusCode)
+            {
+                mappings.Remove(mapping);
+            }
+            else
+            {
+                Console.WriteLine("Error deleting mapping: " + result.Error);
+            }
             // Update the UI
             StateHasChanged();
         }
