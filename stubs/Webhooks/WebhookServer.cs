@@ -16,13 +16,15 @@ public static partial class WebhookServer
         if (string.IsNullOrEmpty(builder.Configuration["urls"]))
             builder.WebHost.UseUrls("http://localhost:5678");
         builder.Services.AddCors();
+        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), CaseInsensitive).AsObject();
+        builder.Services.AddSingleton(data);
         var app = builder.Build();
         app.UseCors(policy => policy.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod());
 
-        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), CaseInsensitive).AsObject();
         var hooks = app.MapGroup("/webhook");
         hooks.MapGet("/", () => "The webhook stand-in is running.");
         MapCustomerOnboarding(hooks, data);
+        MapDeliverableWizard(hooks, data);
         return app;
     }
 

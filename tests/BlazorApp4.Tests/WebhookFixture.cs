@@ -13,14 +13,19 @@ namespace BlazorApp4.Tests;
 /// </summary>
 public static class WebhookFixture
 {
-    private static readonly Lazy<string> url = new(() =>
+    private static readonly Lazy<WebApplication> server = new(() =>
     {
         var app = Webhooks.WebhookServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
         app.StartAsync().GetAwaiter().GetResult();
-        return app.Urls.First() + "/webhook/";
+        return app;
     });
 
-    public static string Url => url.Value;
+    public static string Url => server.Value.Urls.First() + "/webhook/";
+
+    /// <summary>
+    /// The stand-in's data, for what no client of the app reads back.
+    /// </summary>
+    public static System.Text.Json.Nodes.JsonObject Data => server.Value.Services.GetRequiredService<System.Text.Json.Nodes.JsonObject>();
 }
 
 /// <summary>
@@ -44,6 +49,25 @@ public abstract class PageTest : BunitContext
         page.WaitForAssertion(assertion, TimeSpan.FromSeconds(10));
 
     /// <summary>
+    /// Waits for what the page sent the stand-in without showing it.
+    /// </summary>
+    protected static void Eventually(Action assertion)
+    {
+        for (var tries = 0; ; tries++)
+        {
+            try
+            {
+                assertion();
+                return;
+            }
+            catch when (tries < 200)
+            {
+                Thread.Sleep(50);
+            }
+        }
+    }
+
+    /// <summary>
     /// Waits until the page stops re-rendering, so that a click reaches the handlers of its last render.
     /// </summary>
     protected static void Settle<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
@@ -52,7 +76,7 @@ public abstract class PageTest : BunitContext
         do
         {
             renders = page.RenderCount;
-            Thread.Sleep(100);
+            Thread.Sleep(400);
         } while (renders != page.RenderCount);
     }
 }

@@ -45,7 +45,7 @@ public class NewDeliverable
   /// </summary>
   [Range(typeof(bool), "true", "true", ErrorMessage = "Please acknowledge warning.")]
   public bool AcknowledgeHolidayWarning { get; set; }
-  public List<OrderLines> OrderLines { get; set; }
+  public List<OrderLines> OrderLines { get; set; } = [];
   public bool IsSaving { get; set; }
   public string HaloProjectTemplates { get; set; }
   public bool IsLoadingAgents { get; set; }
