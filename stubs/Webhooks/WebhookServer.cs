@@ -25,6 +25,7 @@ public static partial class WebhookServer
         hooks.MapGet("/", () => "The webhook stand-in is running.");
         MapCustomerOnboarding(hooks, data);
         MapDeliverableWizard(hooks, data);
+        MapProjectStatus(hooks, data);
         return app;
     }
 
