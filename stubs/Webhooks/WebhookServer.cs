@@ -26,6 +26,7 @@ public static partial class WebhookServer
         MapCustomerOnboarding(hooks, data);
         MapDeliverableWizard(hooks, data);
         MapProjectStatus(hooks, data);
+        MapOrderLines(hooks, data);
         return app;
     }
 

@@ -119,6 +119,8 @@ namespace BlazorApp4.Pages
         private void RemovePickListItem(NetworksStockSummary item)
         {
             PickList.PickListItems.RemoveAll(p => p.Item.StockProductId == item.StockProductId);
+            // The remove button's handler does not render the page by itself.
+            StateHasChanged();
         }
 
         private async Task GetNetworksStock()

@@ -625,9 +625,10 @@ namespace BlazorApp4.Pages
 
         private void ShowToast(ToastType toastType, string message)
         {
-            // The Toasts component is bound to this list. Adding a message makes it show after the
-            // next render and auto-hide after the configured delay.
+            // The Toasts component is bound to this list. Adding a message renders the page, so it
+            // shows at once, and it auto-hides after the configured delay.
             _messages.Add(CreateToastMessage(toastType, message));
+            StateHasChanged();
         }
 
         private ToastMessage CreateToastMessage(ToastType toastType, string message)
