@@ -27,6 +27,7 @@ public static partial class WebhookServer
         MapDeliverableWizard(hooks, data);
         MapProjectStatus(hooks, data);
         MapOrderLines(hooks, data);
+        MapTeamsEmailGraphs(hooks, data);
         return app;
     }
 

@@ -143,7 +143,7 @@ public class DeliverableWizardTests : PageTest
     {
         var page = Open();
         foreach (var title in new[] { "Switch bundle", "Project management hours", "Structured cabling" })
-            Line(page, title).QuerySelectorAll("span").First(s => s.TextContent == "⇎").Click();
+            Act(page, () => Line(page, title).QuerySelectorAll("span").First(s => s.TextContent == "⇎").Click());
         Until(page, () => Assert.Equal(3, page.FindAll(".toast").Count));
         Assert.Contains("Bundle header", page.FindAll(".toast")[0].TextContent);
         Assert.Contains("Quantity <1", page.FindAll(".toast")[1].TextContent);

@@ -59,8 +59,8 @@ public class ProjectStatusWizardTests : PageTest
     {
         var page = Open();
         var before = WebhookFixture.Data["UpdateRequests"].AsArray().Count;
-        page.FindAll(".list-group-item").First(i => i.TextContent.Contains("Test points")).QuerySelector("button").Click();
-        page.FindAll(".list-group-item").First(i => i.TextContent.Contains("Install cabling")).QuerySelector("button").Click();
+        Act(page, () => page.FindAll(".list-group-item").First(i => i.TextContent.Contains("Test points")).QuerySelector("button").Click());
+        Act(page, () => page.FindAll(".list-group-item").First(i => i.TextContent.Contains("Install cabling")).QuerySelector("button").Click());
         Until(page, () => Assert.Contains("UpdateRequested", page.FindAll(".list-group-item").First(i => i.TextContent.Contains("Install cabling")).QuerySelector("button").ClassName));
         Assert.DoesNotContain("UpdateRequested", page.FindAll(".list-group-item").First(i => i.TextContent.Contains("Test points")).QuerySelector("button").ClassName);
         var requests = WebhookFixture.Data["UpdateRequests"].AsArray();

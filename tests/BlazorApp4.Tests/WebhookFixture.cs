@@ -68,6 +68,25 @@ public abstract class PageTest : BunitContext
     }
 
     /// <summary>
+    /// Acts on what the page shows once it is settled, again if a late render replaced the handler acted on.
+    /// </summary>
+    protected static void Act<T>(IRenderedComponent<T> page, Action action) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        for (var tries = 0; ; tries++)
+        {
+            Settle(page);
+            try
+            {
+                action();
+                return;
+            }
+            catch (Bunit.Rendering.UnknownEventHandlerIdException) when (tries < 5)
+            {
+            }
+        }
+    }
+
+    /// <summary>
     /// Waits until the page stops re-rendering, so that a click reaches the handlers of its last render.
     /// </summary>
     protected static void Settle<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
@@ -76,7 +95,7 @@ public abstract class PageTest : BunitContext
         do
         {
             renders = page.RenderCount;
-            Thread.Sleep(400);
+            Thread.Sleep(600);
         } while (renders != page.RenderCount);
     }
 }
