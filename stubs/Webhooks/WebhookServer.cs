@@ -28,6 +28,7 @@ public static partial class WebhookServer
         MapProjectStatus(hooks, data);
         MapOrderLines(hooks, data);
         MapTeamsEmailGraphs(hooks, data);
+        MapCpq(hooks, data);
         return app;
     }
 

@@ -10,6 +10,7 @@ namespace BlazorApp4.Pages.CPQModules
     /// Quoting page: postcode lookup fills an address list, choosing an address fills a price grid
     /// of term by bandwidth against supplier, and clicking a price shows its details.
     /// </summary>
+    [Route("/CPQ/Connectivity")]
     public class CPQConnectivity : ComponentBase
     {
         /// <summary>
