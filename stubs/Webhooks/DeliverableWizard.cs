@@ -71,9 +71,8 @@ public static partial class WebhookServer
 
         hooks.MapPost("/SaveProjectDeliverableChangesV3", async (HttpRequest r) =>
         {
-            using var reader = new StreamReader(r.Body);
             var saved = new JsonArray();
-            foreach (var deliverable in JsonNode.Parse(await reader.ReadToEndAsync(), CaseInsensitive).AsArray())
+            foreach (var deliverable in (await Body(r)).AsArray())
             {
                 var id = (int)deliverable["DeliverableId"];
                 var row = Where(data, "Deliverables", "DeliverableId", id.ToString()).FirstOrDefault();

@@ -15,8 +15,7 @@ public static partial class WebhookServer
         // Sets one field of each line sent, unless a line's quote is not won or it has that value already.
         async Task<IResult> SetLines(HttpRequest r, string field, string value, params string[] kept)
         {
-            using var reader = new StreamReader(r.Body);
-            var lines = JsonNode.Parse(await reader.ReadToEndAsync(), CaseInsensitive).AsArray()
+            var lines = (await Body(r)).AsArray()
                 .Select(sent => (sent, row: Where(data, "ProjectLines", "Id", sent["Id"].ToString()).FirstOrDefault())).ToList();
             if (lines.Any(l => l.row == null))
                 return Results.NotFound("No such order line.");

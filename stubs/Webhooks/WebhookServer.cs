@@ -46,12 +46,12 @@ public static partial class WebhookServer
     private static string Query(HttpRequest request, string name) => request.Query[name].ToString();
 
     /// <summary>
-    /// A new row that can go into the data: the request's JSON body, with names matched in any case.
+    /// The request's JSON body (a row, or an array of rows, that can go into the data), with names matched in any case.
     /// </summary>
-    private static async Task<JsonObject> Body(HttpRequest request)
+    private static async Task<JsonNode> Body(HttpRequest request)
     {
         using var reader = new StreamReader(request.Body);
-        return JsonNode.Parse(await reader.ReadToEndAsync(), CaseInsensitive).AsObject();
+        return JsonNode.Parse(await reader.ReadToEndAsync(), CaseInsensitive);
     }
 
     private static int NextId(JsonObject data, string table, string field) =>
