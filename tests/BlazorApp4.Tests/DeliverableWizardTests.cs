@@ -74,6 +74,21 @@ public class DeliverableWizardTests : PageTest
     }
 
     [Fact]
+    public void FoldButtonsHideAndShowTheLinesOfAnOrderAndOfADeliverable()
+    {
+        var page = Open();
+        foreach (var section in new Func<IElement>[] { () => page.Find("#quote"), () => Deliverable(page, 4001) })
+        {
+            section().QuerySelector(".accordion-btn").Click();
+            Assert.Equal("⏵", section().QuerySelector(".accordion-btn").TextContent);
+            Assert.True(section().QuerySelector(".deliverables").HasAttribute("hidden"));
+            section().QuerySelector(".accordion-btn").Click();
+            Assert.Equal("⏷", section().QuerySelector(".accordion-btn").TextContent);
+            Assert.False(section().QuerySelector(".deliverables").HasAttribute("hidden"));
+        }
+    }
+
+    [Fact]
     public void OrderNumberInTheRoutePreloadsThatQuote()
     {
         var page = Open(p => p.Add(x => x.OrderNumber, "Q").Add(x => x.OrderNumber2, "2000").Add(x => x.OrderNumber3, "10002"));
