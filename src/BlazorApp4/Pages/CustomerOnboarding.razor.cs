@@ -472,13 +472,12 @@ namespace BlazorApp4.Pages
             GetCustomerInfo(CustomerId);
             GetServiceCatalogue();
             // The tiles count the sites, so both are loaded before the first count.
-            sites = await client.GetSites(CustomerId);
-            loadingSites = false;
+            await GetSites();
             await InitialiseMappingTiles();
             await OnSiteSelected(0);
         }
 
-        private async void GetSites()
+        private async Task GetSites()
         {
             sites = await client.GetSites(CustomerId);
             loadingSites = false;
