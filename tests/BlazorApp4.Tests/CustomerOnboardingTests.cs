@@ -108,7 +108,7 @@ public class CustomerOnboardingTests : PageTest
         var page = Open(1);
         ClickTile(page, "Password Vault", ".edit-button");
         ClickButton(Dialog(page, "Password Vault Mappings"), "Add");
-        JSInterop.VerifyInvoke("open").Arguments.SequenceEqual(new object[] { "https://vault.example/new-entry", "_blank" });
+        Assert.Equal(new object[] { "https://vault.example/new-entry", "_blank" }, JSInterop.VerifyInvoke("open").Arguments);
     }
 
     [Fact]

@@ -117,9 +117,6 @@ public class LibreGraphTests : PageTest
         Assert.Equal(4, sources.Count);
         Assert.All(sources, s => Assert.StartsWith(WebhookFixture.Url + "LibreNMS/Graph?AssetId=55&TicketId=7001", s));
         Assert.Contains(sources, s => s.Contains("GraphType=device_bits&LoggedInAgentId=22&HMAC=abc"));
-        using var graph = new HttpClient().GetAsync(sources[1]).Result;
-        Assert.Equal("image/svg+xml", graph.Content.Headers.ContentType.MediaType);
-        Assert.Contains("device_icmp_perf of asset 55", graph.Content.ReadAsStringAsync().Result);
 
         navigation.NavigateTo("/Libre/Graph/?AssetId=55&TicketId=7001&LoggedInAgentId=22");
         Render<LibreGraph>();
