@@ -14,12 +14,17 @@ namespace BlazorApp4.Client
         public static string? WebhookUrl { get; set; }
 
         /// <summary>
+        /// The WebhookUrl setting when it is set, else the caller's url.
+        /// </summary>
+        public static string BaseUrl(string url) => string.IsNullOrWhiteSpace(WebhookUrl) ? url : WebhookUrl;
+
+        /// <summary>
         /// Each call creates a new HttpClient; the HMAC header is added only when a value is given.
         /// </summary>
         public static T GetClient<T>(string url = "https://api-dev.example/webhook/", string? hmac = null)
         {
 
-            var _httpClient = RestService.CreateHttpClient(string.IsNullOrWhiteSpace(WebhookUrl) ? url : WebhookUrl, new RefitSettings() { });
+            var _httpClient = RestService.CreateHttpClient(BaseUrl(url), new RefitSettings() { });
             if (!string.IsNullOrWhiteSpace(hmac))
             {
                 _httpClient.DefaultRequestHeaders.Add("X-Aspire-HMAC", hmac);

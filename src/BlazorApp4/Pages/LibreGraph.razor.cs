@@ -42,7 +42,7 @@ public class LibreGraph : ComponentBase
 
   protected override void BuildRenderTree(RenderTreeBuilder builder)
   {
-    string graphUrl = (string.IsNullOrWhiteSpace(Client.n8nClient.WebhookUrl) ? "https://api.example/webhook/" : Client.n8nClient.WebhookUrl) + "LibreNMS/Graph?AssetId=" + AssetId + "&TicketId=" + TicketId;
+    string graphUrl = Client.n8nClient.BaseUrl("https://api.example/webhook/") + "LibreNMS/Graph?AssetId=" + AssetId + "&TicketId=" + TicketId;
     string signature = "LoggedInAgentId=" + LoggedInAgentId + "&HMAC=" + HMACRaw;
 
     builder.AddMarkupContent(0, "<link href='https://fonts.googleapis.com/css?family=Poppins' rel='stylesheet'>\n\n");
