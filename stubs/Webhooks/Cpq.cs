@@ -9,10 +9,7 @@ public static partial class WebhookServer
     private static void MapCpq(RouteGroupBuilder hooks, JsonObject data)
     {
         hooks.MapGet("/Connectivity/AddressLookup", (HttpRequest r) =>
-        {
-            var postcode = Query(r, "PostCode").Replace(" ", "").ToUpperInvariant();
-            return Rows(Table(data, "ConnectivityAddresses").Where(a => a["postcode"].ToString().Replace(" ", "").ToUpperInvariant() == postcode));
-        });
+            Rows(Table(data, "ConnectivityAddresses").Where(a => Postcode(a["postcode"].ToString()) == Postcode(Query(r, "PostCode")))));
         hooks.MapPost("/CPQ/ProductCatalogue", () => Rows(Table(data, "ProductCatalogue")));
     }
 }

@@ -24,8 +24,7 @@ public static partial class WebhookServer
         group.MapGet("/GetServiceCatalogue", (HttpRequest r) => Rows(Where(data, "ServiceCatalogue", "CustomerId", Query(r, "CustomerId"))));
         group.MapGet("/LookupPostcode", (HttpRequest r) =>
         {
-            var postcode = Query(r, "Postcode").Replace(" ", "").ToUpperInvariant();
-            var found = Table(data, "Addresses").Where(a => a["AddressLine5"].ToString().Replace(" ", "").ToUpperInvariant() == postcode).ToList();
+            var found = Table(data, "Addresses").Where(a => Postcode(a["AddressLine5"].ToString()) == Postcode(Query(r, "Postcode"))).ToList();
             return found.Any() ? Rows(found) : Json(new[] { new { SiteId = 999999, AddressLine1 = "No addresses were found for this postcode." } });
         });
 

@@ -9,7 +9,6 @@ public static partial class WebhookServer
     private static void MapProjectStatus(RouteGroupBuilder hooks, JsonObject data)
     {
         IEnumerable<JsonNode> Children(JsonNode ticket) => Where(data, "Tickets", "ParentId", ticket["TicketId"].ToString());
-        JsonObject Container(IEnumerable<JsonNode> rows) => new() { ["data"] = new JsonArray(rows.Select(row => row.DeepClone()).ToArray()) };
 
         hooks.MapPost("/Project/ChangeStatusWizard", (HttpRequest r) =>
         {
@@ -34,7 +33,7 @@ public static partial class WebhookServer
             }
             if (!rows.Any())
                 rows.Add(Row(null, null));
-            return Json(new JsonObject { ["data"] = new JsonArray(rows.ToArray()) });
+            return DataRows(rows);
         });
         hooks.MapPost("/Project/ProjectStatus/ChangeStatus", (HttpRequest r) =>
         {
@@ -45,9 +44,9 @@ public static partial class WebhookServer
             (ticket["Notes"] ??= new JsonArray()).AsArray().Add(Query(r, "Message"));
             return Json(ticket);
         });
-        hooks.MapGet("/Project/ProjectStatus/GetOpenProjects", () => Json(Container(Table(data, "Tickets")
-            .Where(t => t["Type"].ToString() == "Project").Select(t => new JsonObject { ["TicketId"] = t["TicketId"].DeepClone(), ["Title"] = t["Name"].DeepClone(), ["Customer"] = t["Customer"]?.DeepClone(), ["Agent"] = t["Agent"]?.DeepClone() }))));
-        hooks.MapGet("/Project/ProjectStatus/GetStatuses", () => Json(Container(Table(data, "Statuses"))));
+        hooks.MapGet("/Project/ProjectStatus/GetOpenProjects", () => DataRows(Table(data, "Tickets")
+            .Where(t => t["Type"].ToString() == "Project").Select(t => new JsonObject { ["TicketId"] = t["TicketId"].DeepClone(), ["Title"] = t["Name"].DeepClone(), ["Customer"] = t["Customer"]?.DeepClone(), ["Agent"] = t["Agent"]?.DeepClone() })));
+        hooks.MapGet("/Project/ProjectStatus/GetStatuses", () => DataRows(Table(data, "Statuses")));
         hooks.MapPost("/Project/ProjectStatus/RequestUpdate", (HttpRequest r) =>
         {
             var request = new JsonObject { ["TicketId"] = Query(r, "TicketId"), ["AgentId"] = Query(r, "AgentId"), ["AgentName"] = Query(r, "AgentName"), ["ticketType"] = Query(r, "ticketType"), ["CustomMessage"] = Query(r, "CustomMessage") };

@@ -81,7 +81,7 @@ public static partial class WebhookServer
             });
         });
 
-        hooks.MapGet("/GetHaloEmails/", (HttpRequest r) => Json(new JsonObject { ["data"] = new JsonArray(Where(data, "Emails", "HaloTicketId", Query(r, "TicketId")).Select(e => e.DeepClone()).ToArray()) }));
+        hooks.MapGet("/GetHaloEmails/", (HttpRequest r) => DataRows(Where(data, "Emails", "HaloTicketId", Query(r, "TicketId"))));
         hooks.MapPost("/GetHaloEmailAIResponse/", (HttpRequest r) =>
         {
             var email = Where(data, "Emails", "HaloTicketId", Query(r, "TicketId")).FirstOrDefault(e => e["ActionNumber"].ToString() == Query(r, "ActionNumber"));

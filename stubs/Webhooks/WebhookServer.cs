@@ -59,5 +59,20 @@ public static partial class WebhookServer
 
     private static IResult Json(object value) => Results.Text(value is JsonNode node ? node.ToJsonString() : System.Text.Json.JsonSerializer.Serialize(value), "application/json");
 
-    private static IResult Rows(IEnumerable<JsonNode> rows) => Json(new JsonArray(rows.Select(row => row.DeepClone()).ToArray()));
+    /// <summary>
+    /// Copies of the rows, so that what is sent or nested elsewhere is not the data's own node.
+    /// </summary>
+    private static JsonArray Copies(IEnumerable<JsonNode> rows) => new(rows.Select(row => row.DeepClone()).ToArray());
+
+    private static IResult Rows(IEnumerable<JsonNode> rows) => Json(Copies(rows));
+
+    /// <summary>
+    /// The rows wrapped as { "data": [...] }, the shape that some of the app's clients read.
+    /// </summary>
+    private static IResult DataRows(IEnumerable<JsonNode> rows) => Json(new JsonObject { ["data"] = Copies(rows) });
+
+    /// <summary>
+    /// A postcode without spaces and in capitals, so that "ne1 3re" and "NE1 3RE" match.
+    /// </summary>
+    private static string Postcode(string text) => text.Replace(" ", "").ToUpperInvariant();
 }
