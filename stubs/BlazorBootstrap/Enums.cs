@@ -38,4 +38,9 @@ internal static class Colors
         "Info" => "#0dcaf0",
         _ => "#f8f9fa"
     };
+
+    /// <summary>
+    /// The style of a button filled with the named colour, in white text; none for "None".
+    /// </summary>
+    public static string Fill(string name) => name == "None" ? "" : "background:" + Css(name) + ";color:#fff;";
 }
