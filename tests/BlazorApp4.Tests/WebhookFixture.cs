@@ -43,10 +43,14 @@ public abstract class PageTest : BunitContext
     }
 
     /// <summary>
-    /// Waits for the page's webhook calls to land and the assertion to hold.
+    /// Waits for the page's webhook calls to land and the assertion to hold, then for the renderer to be free:
+    /// the assertion is checked inside a render, and an event raised before that work ends would be queued behind it.
     /// </summary>
-    protected static void Until<T>(IRenderedComponent<T> page, Action assertion) where T : Microsoft.AspNetCore.Components.IComponent =>
+    protected static void Until<T>(IRenderedComponent<T> page, Action assertion) where T : Microsoft.AspNetCore.Components.IComponent
+    {
         page.WaitForAssertion(assertion, TimeSpan.FromSeconds(10));
+        page.InvokeAsync(() => { }).Wait();
+    }
 
     /// <summary>
     /// Waits for what the page sent the stand-in without showing it.
