@@ -157,11 +157,6 @@ public class CustomerOnboardingTests : PageTest
         var before = Tile(page, "Sites");
         ClickButton(lookup(), "Add Site");
         Until(page, () => Assert.Contains("Quayside", Dialog(page, "Site Name").TextContent));
-        // The count is raised after the site list reloads; render the page again to show it.
-        Eventually(() =>
-        {
-            page.Render(_ => { });
-            Assert.NotEqual(before, Tile(page, "Sites"));
-        });
+        Until(page, () => Assert.NotEqual(before, Tile(page, "Sites")));
     }
 }

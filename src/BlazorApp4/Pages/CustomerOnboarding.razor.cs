@@ -472,12 +472,13 @@ namespace BlazorApp4.Pages
             GetCustomerInfo(CustomerId);
             GetServiceCatalogue();
             // The tiles count the sites, so both are loaded before the first count.
-            await GetSites();
+            sites = await client.GetSites(CustomerId);
+            loadingSites = false;
             await InitialiseMappingTiles();
             await OnSiteSelected(0);
         }
 
-        private async Task GetSites()
+        private async void GetSites()
         {
             sites = await client.GetSites(CustomerId);
             loadingSites = false;
