@@ -16,6 +16,13 @@ public static class WebhookFixture
     private static readonly Lazy<WebApplication> server = new(() =>
     {
         var app = Webhooks.WebhookServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
+        // Replies come late, as over a network: in the browser a webhook call never finishes inside the event
+        // that made it, while over loopback it can, and a page's async void reload would then run ahead of the event.
+        app.Use(async (context, next) =>
+        {
+            await Task.Delay(30);
+            await next();
+        });
         app.StartAsync().GetAwaiter().GetResult();
         return app;
     });
