@@ -26,6 +26,14 @@ public class CpqTests : PageTest
         page.Find("#postcode").Change("ZZ1 1ZZ");
         page.Find("button").Click();
         Until(page, () => Assert.Empty(page.FindAll("label select")));
+
+        WebhookFixture.Answer = ("AddressLookup", WebhookFixture.Drop);
+        page.Find("button").Click();
+        Settle(page);
+        WebhookFixture.Answer = null;
+        page.Find("#postcode").Change("NE1 3RE");
+        page.Find("button").Click();
+        Until(page, () => Assert.Equal(3, page.FindAll("label select option").Count));
     }
 
     [Fact]

@@ -9,13 +9,20 @@ public class ExistingProjectTests : PageTest
     [Fact]
     public void ListsTheCustomersOpenProjectsNotifiesThePmAndLinksToTheWizard()
     {
+        WebhookFixture.Data["Projects"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("""{"TicketId": 3004, "Name": "Northwind survey", "CustomerId": 1, "AgentId": null, "AgentName": null, "Open": true}"""));
         var page = Render<ProjectExistingDeliverable>(p => p.Add(x => x.HaloProjectId, 3001).Add(x => x.OrderNumber, "Q").Add(x => x.OrderNumber2, "2000").Add(x => x.OrderNumber3, "10002"));
-        Until(page, () => Assert.Equal(2, page.FindAll(".list-group-item").Count));
+        Until(page, () => Assert.Equal(3, page.FindAll(".list-group-item").Count));
         Settle(page);
         Assert.DoesNotContain("old office move", page.Markup);
 
         page.FindAll("button").First(b => b.TextContent.Contains("Notify PM (Bob Router)")).Click();
         Eventually(() => Assert.Contains(WebhookFixture.Data["Notices"].AsArray(), n => n["TicketId"].ToString() == "3002" && n["OrderNumber"].ToString() == "Q/2000/10002"));
+        page.FindAll("button").First(b => b.TextContent.Contains("Notify PM ()")).Click();
+        Eventually(() => Assert.Contains(WebhookFixture.Data["Notices"].AsArray(), n => n["TicketId"].ToString() == "3004"));
+        WebhookFixture.Answer = ("NotifyPM", WebhookFixture.Drop);
+        page.FindAll("button").First(b => b.TextContent.Contains("Notify PM (Bob Router)")).Click();
+        Settle(page);
+        WebhookFixture.Answer = null;
 
         page.FindAll(".list-group-item")[1].QuerySelectorAll("button")[0].Click();
         Assert.EndsWith("/Project/DeliverableWizard/3002/FromProjectId=3001&OrderNumber=Q/2000/10002", Services.GetRequiredService<NavigationManager>().Uri);
@@ -26,6 +33,10 @@ public class ExistingProjectTests : PageTest
     {
         var page = Render<ProjectExistingDeliverable>(p => p.Add(x => x.HaloProjectId, 3009));
         Until(page, () => Assert.Contains("No open Projects found", page.Markup));
+
+        WebhookFixture.Answer = ("GetExistingOpenProjects", WebhookFixture.Drop);
+        page = Render<ProjectExistingDeliverable>(p => p.Add(x => x.HaloProjectId, 3001));
+        Until(page, () => Assert.DoesNotContain("Loading Customer's existing open Project details", page.Markup));
     }
 }
 

@@ -68,6 +68,10 @@ public class OrderLineStatusGridTests : PageTest
         Select(page, "Firewall licence");
         Click(page, "Set Selected Items as Awaiting Invoicing");
         Until(page, () => Assert.Contains("Unable to change status", page.Find(".toast-container").TextContent));
+
+        WebhookFixture.Answer = ("SetQuoteLineToAwaitingInvoicing", WebhookFixture.Drop);
+        Click(page, "Set Selected Items as Awaiting Invoicing");
+        Until(page, () => Assert.Contains("An error has occurred", page.Find(".toast-container").TextContent));
     }
 
     [Fact]
@@ -129,5 +133,16 @@ public class NetworksStockTests : PageTest
         var status = Render<PickListStatusGrid>();
         Until(status, () => Assert.Equal(3, status.FindAll("tbody tr").Count));
         Assert.Contains(status.FindAll("tbody tr"), r => r.TextContent.Contains("SFP module") && r.TextContent.Contains(saved["Ref"].ToString()));
+    }
+
+    [Fact]
+    public void ABundleOfAProductWhoseGroupingHoldsOnlyCommasRequestsOne()
+    {
+        WebhookFixture.Data["NetworksStock"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("""{"StockProductId": "50000000-0000-0000-0000-000000000009", "StockProductName": "Spare lead", "AvailableStockCount": 3, "NetworksStockGrouping": ","}"""));
+        var page = Render<NetworksStock>(p => p.Add(x => x.Id, 4001));
+        Until(page, () => Assert.Contains("Spare lead", page.Markup));
+        Settle(page);
+        page.FindAll(".dropdown-item").First(i => i.TextContent.Trim() == "").Click();
+        Assert.Equal("1", page.FindAll("tbody tr").Single(r => r.TextContent.Contains("Spare lead")).QuerySelector("input").GetAttribute("value"));
     }
 }

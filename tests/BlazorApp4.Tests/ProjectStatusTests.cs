@@ -114,5 +114,18 @@ public class TreeTests : PageTest
         Assert.Equal(3, links.Count);
         Assert.Contains(("Site survey", "Install cabling"), links);
         Assert.Contains(("Shut down servers", "Move racks"), links);
+
+        var tickets = WebhookFixture.Data["Tickets"].AsArray();
+        tickets.Add(System.Text.Json.Nodes.JsonNode.Parse("""{"TicketId": 5003, "Type": "Project", "ParentId": null, "Name": "Long project", "Status": 1}"""));
+        tickets.Add(System.Text.Json.Nodes.JsonNode.Parse("""{"TicketId": 5106, "Type": "Deliverable", "ParentId": 5003, "Name": "Many steps", "Status": 1}"""));
+        for (var sequence = 1; sequence <= 10; sequence++)
+            tickets.Add(System.Text.Json.Nodes.JsonNode.Parse($$"""{"TicketId": {{5400 + sequence}}, "Type": "Task", "ParentId": 5106, "Name": "Step {{sequence}}", "Status": 1, "Sequence": "{{sequence}}", "StartDate": "2027-01-04T09:00:00", "EndDate": "2027-01-04T17:00:00"}"""));
+        page = Render<Tree>(p => p.Add(x => x.ProjectId, 5003));
+        Until(page, () => Assert.Equal(10, diagram().Nodes.Count));
+        Assert.Equal(Enumerable.Range(1, 10).Select(s => "Step " + s), diagram().Nodes.Cast<ProjectTaskNodeModel>().OrderBy(t => t.Position.X).Select(t => t.TaskTitle));
+
+        page = Render<Tree>(p => p.Add(x => x.ProjectId, 5999));
+        Settle(page);
+        Assert.Empty(diagram().Nodes);
     }
 }

@@ -1,5 +1,6 @@
 using BlazorApp4.Pages;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http;
 
 namespace BlazorApp4.Tests;
 
@@ -80,6 +81,7 @@ public class EmailInboxTests : PageTest
     public void InboxListsShowsAndDraftsRepliesToTheTicketsEmails()
     {
         var page = Render<EmailInboxView>(p => p.Add(x => x.HaloTicketId, 7001));
+        Assert.Contains("Loading...", page.Markup);
         Until(page, () => Assert.Contains("RE: Printer jammed", page.Markup));
         Assert.Single(page.FindAll(".left").Single().TextContent.Split("🧙").Skip(1));
         WebhookFixture.Data["Emails"].AsArray()[0]["Subject"] = "Printer jammed on floor 2";
@@ -95,6 +97,13 @@ public class EmailInboxTests : PageTest
         page.FindAll(".left *").Last(e => e.TextContent == "Printer jammed on floor 2").Click();
         Assert.Contains("Could someone take a look?", page.Find(".right").TextContent);
         click("Send to Customer using AI Assistant");
+        WebhookFixture.Answer = ("GetHaloEmailAIResponse", context => context.Response.WriteAsJsonAsync(new { Success = false }));
+        click("Generate AI Content");
+        Until(page, () => Assert.DoesNotContain("Thinking...", page.Markup));
+        WebhookFixture.Answer = ("GetHaloEmailAIResponse", WebhookFixture.Drop);
+        click("Generate AI Content");
+        Until(page, () => Assert.DoesNotContain("Thinking...", page.Markup));
+        WebhookFixture.Answer = null;
         click("Generate AI Content");
         Until(page, () => Assert.Contains("Thank you for your email about", page.Find("textarea").GetAttribute("value")));
         page.Find("textarea").Change("edited");

@@ -1,6 +1,7 @@
 using BlazorApp4.Client;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Plk.Blazor.DragDrop;
 
@@ -21,11 +22,28 @@ public static class WebhookFixture
         app.Use(async (context, next) =>
         {
             await Task.Delay(30);
-            await next();
+            if (Answer is { } answer && context.Request.Path.Value!.Contains(answer.Path))
+                await answer.Reply(context);
+            else
+                await next();
         });
         app.StartAsync().GetAwaiter().GetResult();
         return app;
     });
+
+    /// <summary>
+    /// A webhook path that a test answers itself, as a failing server would, and how; null for none.
+    /// </summary>
+    public static (string Path, Func<HttpContext, Task> Reply)? Answer { get; set; }
+
+    /// <summary>
+    /// Drops the connection, as a server that is down or timed out does.
+    /// </summary>
+    public static Task Drop(HttpContext context)
+    {
+        context.Abort();
+        return Task.CompletedTask;
+    }
 
     public static string Url => server.Value.Urls.First() + "/webhook/";
 
@@ -43,10 +61,28 @@ public abstract class PageTest : BunitContext
     protected PageTest()
     {
         n8nClient.WebhookUrl = WebhookFixture.Url;
+        WebhookFixture.Answer = null;
         JSInterop.Mode = JSRuntimeMode.Loose;
         AddAuthorization().SetAuthorized("Service Desk Agent");
         Services.AddBlazorDragDrop();
         Services.AddScoped(_ => new HttpClient());
+        // The dispatcher raises what an async void handler throws only through its internal event, which bUnit does not watch.
+        typeof(Microsoft.AspNetCore.Components.Dispatcher).GetEvent("UnhandledException", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .GetAddMethod(true)!.Invoke(Renderer.Dispatcher, new object[] { new UnhandledExceptionEventHandler((_, e) => unhandled.Add((Exception)e.ExceptionObject)) });
+    }
+
+    private readonly List<Exception> unhandled = new();
+
+    /// <summary>
+    /// Fails the test when a page threw where nothing caught it, as from an async void method, or in a
+    /// lifecycle method, which bUnit's renderer records: in the browser either shows the app's error bar.
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+        if (Renderer.UnhandledException.IsCompleted)
+            unhandled.Add(Renderer.UnhandledException.Result);
+        base.Dispose(disposing);
+        Assert.Empty(unhandled);
     }
 
     /// <summary>

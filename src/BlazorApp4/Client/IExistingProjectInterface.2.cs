@@ -13,10 +13,10 @@ namespace BlazorApp4.Client
         Task<List<ExistingProjectTicketReference>> GetExistingOpenProjects(int TicketId);
 
         /// <summary>
-        /// Parameters not in the route are sent by Refit as query values.
+        /// Parameters not in the route are sent by Refit as query values; a null AgentId is left out.
         /// </summary>
         [Post("/Project/NotifyPM")]
-        Task<object> NotifyPM(int TicketId, int AgentId, string AgentName, string OrderNumber);
+        Task<object> NotifyPM(int TicketId, int? AgentId, string AgentName, string OrderNumber);
 
     }
 }

@@ -143,7 +143,8 @@ namespace BlazorApp4.Pages
                 builder.OpenElement(63, "div");
                 builder.OpenElement(64, "div");
                 builder.AddAttribute(65, "class", "email-container");
-                builder.AddContent(66, (MarkupString)selectedEmail.Body);
+                // The body comes from an outside sender, so its HTML is cleaned of scripts and other active markup.
+                builder.AddContent(66, (MarkupString)new Ganss.Xss.HtmlSanitizer().Sanitize(selectedEmail.Body ?? ""));
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -217,8 +218,19 @@ namespace BlazorApp4.Pages
 		{
             selectedEmail = null;
             data = new List<Email>();
+            IsLoading = true;
             StateHasChanged();
-            data = (await client.GetEmails(HaloTicketId, false)).data;
+            try
+            {
+                data = (await client.GetEmails(HaloTicketId, false)).data;
+            }
+            catch
+            {
+                // No list is shown, rather than an empty one that reads as no messages.
+                data = null;
+                Console.WriteLine("Error loading the emails - check n8n");
+            }
+            IsLoading = false;
             StateHasChanged();
 		}
 
@@ -234,13 +246,21 @@ namespace BlazorApp4.Pages
             GeneratingAIResponse = true;
             email.AIOutput = "";
             StateHasChanged();
-            EmailAIResponse response = await client.GetAIResponse(email.HaloTicketId, email.ActionNumber);
-            if(response.Success)
+            try
             {
-                GeneratingAIResponse = false;
-                email.AIOutput = response.Content;
-                StateHasChanged();
+                EmailAIResponse response = await client.GetAIResponse(email.HaloTicketId, email.ActionNumber);
+                if(response.Success)
+                {
+                    email.AIOutput = response.Content;
+                }
             }
+            catch
+            {
+                Console.WriteLine("Error generating the AI response - check n8n");
+            }
+            // Cleared on failure too, so the Generate button shows again.
+            GeneratingAIResponse = false;
+            StateHasChanged();
 
         }
 

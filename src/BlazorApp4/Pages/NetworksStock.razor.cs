@@ -70,6 +70,7 @@ namespace BlazorApp4.Pages
                         var networksStockGroupsCounts = product.NetworksStockGrouping.Split(',', StringSplitOptions.RemoveEmptyEntries)
                                                     .GroupBy(tag => tag)
                                                     .ToDictionary(x => x.Key, by => by.Count())
+                                                    .DefaultIfEmpty()
                                                     .MaxBy(kvp => kvp.Value);
                         // Group quantity applies only when this group is the most frequent tag in
                         // the product's grouping list; e.g. "A,A,B" gives A=2, so adding group A

@@ -279,7 +279,7 @@ namespace BlazorApp4.Pages
                             builder.AddAttribute(121, "class", "delivery-due");
                             // The date is shown day-first whatever the browser culture, for
                             // example 3 March 2025 appears as 03/03/2025.
-                            builder.AddContent(122, orderLine.MaxDeliveryDueDate.Value.ToString("dd/MM/yyyy"));
+                            builder.AddContent(122, orderLine.MaxDeliveryDueDate.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
                             builder.CloseElement();
                         }
                         builder.CloseElement();

@@ -48,9 +48,16 @@ namespace BlazorApp4.Pages
                                     , false);
         }
 
-        private async void NotifyPM(int TicketId, int AgentId, string AgentName,  string OrderNumber)
+        private async void NotifyPM(int TicketId, int? AgentId, string AgentName,  string OrderNumber)
         {
-            await client.NotifyPM(TicketId, AgentId, AgentName, OrderNumber);
+            try
+            {
+                await client.NotifyPM(TicketId, AgentId, AgentName, OrderNumber);
+            }
+            catch
+            {
+                Console.WriteLine("Error notifying the PM - check n8n");
+            }
         }
         protected override async Task OnInitializedAsync()
         {
@@ -60,7 +67,14 @@ namespace BlazorApp4.Pages
         private async void GetData()
         {
             IsLoading = true;
-            data = await client.GetExistingOpenProjects(HaloProjectId);
+            try
+            {
+                data = await client.GetExistingOpenProjects(HaloProjectId);
+            }
+            catch
+            {
+                Console.WriteLine("Error loading the existing open Projects - check n8n");
+            }
             IsLoading = false;
             StateHasChanged();
 
@@ -123,7 +137,7 @@ namespace BlazorApp4.Pages
 
                     builder.OpenElement(32, "button");
                     builder.AddAttribute(33, "class", "btn btn-sm btn-outline-info");
-                    builder.AddAttribute(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => NotifyPM(ticket.TicketId, ticket.AgentId.Value, ticket.AgentName, FullOrderNumber)));
+                    builder.AddAttribute(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => NotifyPM(ticket.TicketId, ticket.AgentId, ticket.AgentName, FullOrderNumber)));
                     builder.AddMarkupContent(35, "\n                            Notify PM (");
                     builder.AddContent(36, ticket.AgentName);
                     builder.AddMarkupContent(37, ")\n                        ");

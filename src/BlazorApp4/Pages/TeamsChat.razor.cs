@@ -50,9 +50,8 @@ public partial class TeamsChat
     {
         client = n8nClient.GetClient<ITeamsChatClient>("https://n8n.example/webhook/", HMAC);
 
-        LoadChats();
-
-        CheckIfExternalChatIsPossible();
+        // Both run at once; awaiting them lets the framework see a failed request.
+        await Task.WhenAll(LoadChats(), CheckIfExternalChatIsPossible());
     }
 
     private async Task LoadChats()

@@ -165,7 +165,7 @@ using Blazor.Diagrams.Options;
 
     private IProjectTreeInterface client = n8nClient.GetClient<IProjectTreeInterface>();
 
-    protected override async void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
         var options = new BlazorDiagramOptions
             {
@@ -182,9 +182,9 @@ using Blazor.Diagrams.Options;
 
         projectTree = projectTrees.FirstOrDefault();
 
-        foreach (Deliverable deliverable in projectTree.Deliverables)
+        foreach (Deliverable deliverable in projectTree?.Deliverables ?? new())
         {
-            var orderedTasks = deliverable.Tasks.OrderBy(p => p.TaskSequence).ToList();
+            var orderedTasks = deliverable.Tasks.OrderBy(p => p.TaskSequenceInt).ToList();
 
             int iPos = 0;
 

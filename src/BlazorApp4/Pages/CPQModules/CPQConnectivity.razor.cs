@@ -136,9 +136,8 @@ namespace BlazorApp4.Pages.CPQModules
                             {
                                 builder.OpenElement(79, "button");
                                 // The highlight uses reference identity, so it only holds while
-                                // the selected object is still in the list; regenerating the list
-                                // clears the highlight even though the details panel still shows
-                                // the old choice.
+                                // the selected object is still in the list; choosing another
+                                // address regenerates the list and clears the choice.
                                 builder.AddAttribute(80, "class", "btn btn-outline-dark " + (ReferenceEquals(availability, model.SelectedAvailabilityResponse) ? "btn-success" : ""));
                                 builder.AddAttribute(81, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => AddToQuote(availability)));
                                 builder.AddAttribute(82, "title", availability.Zone);
@@ -226,20 +225,27 @@ namespace BlazorApp4.Pages.CPQModules
         /// <summary>
         /// Clears the list and selection before awaiting so the old addresses disappear;
         /// StateHasChanged is needed because an async void handler's later changes are not rendered
-        /// automatically after the first await.
+        /// automatically after the first await. A failed lookup leaves the list empty.
         /// </summary>
         private async void LookupPostcode()
         {
             model.Addresses = new List<Address>();
             model.SelectedAddress = new Address();
-            var results = await addressLookupClient.AddressLookupVirtualOne(model.PostCode);
-            model.Addresses = results.Select(p => new Address() { 
-                AddressId = Guid.NewGuid(),
-                AddressLine1 = p.organisationName,
-                AddressLine2 = p.premisesName,
-                AddressLine3 = p.locality,
-                PostCode = p.postcode
-            }).ToList();
+            try
+            {
+                var results = await addressLookupClient.AddressLookupVirtualOne(model.PostCode);
+                model.Addresses = results.Select(p => new Address() { 
+                    AddressId = Guid.NewGuid(),
+                    AddressLine1 = p.organisationName,
+                    AddressLine2 = p.premisesName,
+                    AddressLine3 = p.locality,
+                    PostCode = p.postcode
+                }).ToList();
+            }
+            catch
+            {
+                Console.WriteLine("Error looking up the postcode - check n8n");
+            }
             StateHasChanged();
         }
 
@@ -251,6 +257,7 @@ namespace BlazorApp4.Pages.CPQModules
         {
             model.SelectedAddress = address;
             model.AvailabilityResponses.Clear();
+            model.SelectedAvailabilityResponse = null;
             Random rnd = new Random();
             model.AvailabilityResponses.Add(new LeasedLineAvailability { Bandwidth = "100 Mbps", Supplier = "Virgin Media", Cost = rnd.Next(100, 1000), Zone="On-Net", Term = 36 });
             model.AvailabilityResponses.Add(new LeasedLineAvailability { Bandwidth = "1000 Mbps", Supplier = "Sky", Cost = rnd.Next(100, 1000), Zone = "EAD LA", Term = 36 });
