@@ -5,7 +5,7 @@ namespace BlazorApp4.Tests;
 
 public class CustomerOnboardingTests : PageTest
 {
-    private readonly ICustomerOnboardingClient client = n8nClient.GetClient<ICustomerOnboardingClient>();
+    private ICustomerOnboardingClient client => n8nClient.GetClient<ICustomerOnboardingClient>();
 
     private IRenderedComponent<CustomerOnboarding> Open(int customerId)
     {
@@ -95,6 +95,10 @@ public class CustomerOnboardingTests : PageTest
         Until(page, () => Assert.Contains("I can't find my customer", Dialog(page, "unmapped asset").TextContent));
         Dialog(page, "unmapped asset").QuerySelector("select").Change("notfound");
         Until(page, () => page.Find("#patchingDropdown").Change("4"));
+        WebhookFixture.Answer = ("AddMapping", WebhookFixture.Drop);
+        ClickButton(Dialog(page, "create a new mapping"), "Save");
+        Until(page, () => Assert.False(Dialog(page, "create a new mapping").QuerySelectorAll("button").First(b => b.TextContent.Trim() == "Save").HasAttribute("disabled")));
+        WebhookFixture.Answer = null;
         ClickButton(Dialog(page, "create a new mapping"), "Save");
         Until(page, () => Assert.Empty(page.FindAll(".modal-dialog")));
         var created = (await client.GetMappings(1, 0)).Last();

@@ -480,16 +480,30 @@ namespace BlazorApp4.Pages
 
         private async void GetSites()
         {
-            sites = await client.GetSites(CustomerId);
-            loadingSites = false;
-            StateHasChanged();
+            try
+            {
+                sites = await client.GetSites(CustomerId);
+                loadingSites = false;
+                StateHasChanged();
+            }
+            catch
+            {
+                Console.WriteLine("Error loading Sites - check n8n");
+            }
         }
 
         private async void GetCustomerInfo(int customerId)
         {
-            customerInfo = await client.GetCustomerInfo(customerId);
-            loadingCustomerInfo = false;
-            StateHasChanged();
+            try
+            {
+                customerInfo = await client.GetCustomerInfo(customerId);
+                loadingCustomerInfo = false;
+                StateHasChanged();
+            }
+            catch
+            {
+                Console.WriteLine("Error loading Customer Info - check n8n");
+            }
         }
 
 
@@ -569,6 +583,7 @@ namespace BlazorApp4.Pages
                 }
 
                 tile.Count = tileMapping.Count();
+                tile.LastUpdated = null;
 
                 if (tileMapping.Any())
                 {

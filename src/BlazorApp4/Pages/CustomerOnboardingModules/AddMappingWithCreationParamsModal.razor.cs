@@ -143,7 +143,8 @@ public class AddMappingWithCreationParamsModal : ComponentBase {
 
         // Serialize NewMapping object and send it to the API
         var json = System.Text.Json.JsonSerializer.Serialize(newMappingWithCreationParams);
-        // An exception thrown here skips the branches below and leaves savingMapping true.
+        // A request that fails to send comes back as an unsuccessful response, so it takes the error
+        // branch below, which clears savingMapping.
         var sendMappingResult = await client.AddMapping(json);
 
         if (sendMappingResult.IsSuccessStatusCode)
