@@ -24,12 +24,12 @@ namespace BlazorApp4.Client
         public static T GetClient<T>(string url = "https://api-dev.example/webhook/", string? hmac = null)
         {
 
-            var _httpClient = RestService.CreateHttpClient(BaseUrl(url), new RefitSettings() { });
+            var httpClient = RestService.CreateHttpClient(BaseUrl(url), new RefitSettings() { });
             if (!string.IsNullOrWhiteSpace(hmac))
             {
-                _httpClient.DefaultRequestHeaders.Add("X-Aspire-HMAC", hmac);
+                httpClient.DefaultRequestHeaders.Add("X-Aspire-HMAC", hmac);
             }
-            return RestService.For<T>(_httpClient);
+            return RestService.For<T>(httpClient);
         }
 
     }

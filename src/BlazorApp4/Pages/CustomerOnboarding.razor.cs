@@ -397,8 +397,8 @@ namespace BlazorApp4.Pages
             builder.OpenRegion(sequence);
 
             builder.OpenComponent<AssetViewModal>(0);
-            builder.AddComponentParameter(1, "Assets", (IEnumerable<Asset>)assets);
-            builder.AddComponentParameter(2, "Sites", (IEnumerable<Site>)sites);
+            builder.AddComponentParameter(1, "Assets", assets);
+            builder.AddComponentParameter(2, "Sites", sites);
             builder.AddComponentParameter(3, "selectedMappingType", selectedMappingType);
             builder.AddComponentParameter(4, "selectedSiteId", selectedSiteId);
             builder.AddComponentReferenceCapture(5, value => assetViewModal = (AssetViewModal)value);
@@ -423,13 +423,13 @@ namespace BlazorApp4.Pages
             builder.AddComponentParameter(18, "mappingDetailsModal", mappingDetailsModal);
             builder.AddComponentParameter(19, "customerInfo", customerInfo);
             builder.AddComponentParameter(20, "selectedMappingType", selectedMappingType);
-            builder.AddComponentParameter(21, "selectedSiteId", (int?)selectedSiteId);
+            builder.AddComponentParameter(21, "selectedSiteId", selectedSiteId);
             builder.AddComponentParameter(22, "UpdateMappingTiles", EventCallback.Factory.Create(this, UpdateMappingTiles));
             builder.AddComponentReferenceCapture(23, value => addMappingWithCreationParamsModal = (AddMappingWithCreationParamsModal)value);
             builder.CloseComponent();
 
             builder.OpenComponent<EditMappingModal>(24);
-            builder.AddComponentParameter(25, "Sites", (IEnumerable<Site>)sites);
+            builder.AddComponentParameter(25, "Sites", sites);
             builder.AddComponentParameter(26, "SelectedMappingType", selectedMappingType);
             builder.AddComponentParameter(27, "EditingMapping", editingMapping);
             builder.AddComponentParameter(28, "UpdateExistingMapping", EventCallback.Factory.Create(this, UpdateExistingMapping));
@@ -449,8 +449,8 @@ namespace BlazorApp4.Pages
             builder.CloseComponent();
 
             builder.OpenComponent<SiteDetailsModal>(40);
-            builder.AddComponentParameter(41, "Sites", (IEnumerable<Site>)sites);
-            builder.AddComponentParameter(42, "selectedSiteId", (int?)selectedSiteId);
+            builder.AddComponentParameter(41, "Sites", sites);
+            builder.AddComponentParameter(42, "selectedSiteId", selectedSiteId);
             builder.AddComponentParameter(43, "addSiteModal", addSiteModal);
             builder.AddComponentReferenceCapture(44, value => siteDetailsModal = (SiteDetailsModal)value);
             builder.CloseComponent();

@@ -17,8 +17,7 @@ namespace BlazorApp4.Models.CPQ
         {
             get
             {
-                var g = this.AvailabilityResponses.Select(p => p.Bandwidth).OrderBy(p => p);
-                return g;
+                return this.AvailabilityResponses.Select(p => p.Bandwidth).OrderBy(p => p);
             }
         }
 

@@ -16,10 +16,9 @@ namespace BlazorApp4.Pages.CPQModules
 
 		protected override async Task OnInitializedAsync()
 		{
-			ProductTreeNode nroot = ConvertToHierarchy(await client.GetProductCatalogue());
 			// Only the root's children are shown, so the single top-level product itself never
 			// appears as a button.
-			root = nroot.Children;
+			root = ConvertToHierarchy(await client.GetProductCatalogue()).Children;
 		}
 
 		public static ProductTreeNode ConvertToHierarchy(List<FlatProductTree> flatProducts)
