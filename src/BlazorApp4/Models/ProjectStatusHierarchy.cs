@@ -64,26 +64,26 @@ namespace BlazorApp4.Models
         /// Builds one tree from flat rows: project, then deliverables, then tasks. Returns null for
         /// an empty list.
         /// </summary>
-        public static ProjectStatusHierarchy? ConvertToHierachy(List<ProjectStatusWizard> input)
+        public static ProjectStatusHierarchy? ConvertToHierarchy(List<ProjectStatusWizard> input)
         {
-            var orderGroup = input.GroupBy(p => p.ProjectId);
-            foreach (var outerGroup in orderGroup)
+            var projectGroups = input.GroupBy(p => p.ProjectId);
+            foreach (var projectGroup in projectGroups)
             {
-                var moduleGroup = outerGroup.GroupBy(p => p.DeliverableId);
+                var deliverableGroups = projectGroup.GroupBy(p => p.DeliverableId);
                 var root = new ProjectStatusHierarchy
                 {
-                    Name = outerGroup.First().ProjectName,
-                    TicketId = outerGroup.First().ProjectId,
-                    Status = outerGroup.First().ProjectStatus,
-                    Agent = outerGroup.First().ProjectAgent,
-                    AgentId = outerGroup.First().ProjectAgentId
+                    Name = projectGroup.First().ProjectName,
+                    TicketId = projectGroup.First().ProjectId,
+                    Status = projectGroup.First().ProjectStatus,
+                    Agent = projectGroup.First().ProjectAgent,
+                    AgentId = projectGroup.First().ProjectAgentId
                 };
-                foreach (var group in moduleGroup)
+                foreach (var group in deliverableGroups)
                 {
                     // Rows with no deliverable id carry project data only and add no child.
                     if (group.Key.HasValue)
                     {
-                        var module = new ProjectStatusHierarchy
+                        var deliverable = new ProjectStatusHierarchy
                         {
                             Name = group.First().DeliverableName,
                             TicketId = group.First().DeliverableId.Value,
@@ -108,11 +108,11 @@ namespace BlazorApp4.Models
                                     Agent = task.TaskAgent,
                                     AgentId = task.TaskAgentId,
                                 };
-                                module.Children.Add(newTask);
+                                deliverable.Children.Add(newTask);
                             }
                         }
 
-                        root.Children.Add(module);
+                        root.Children.Add(deliverable);
                     }
                 }
 

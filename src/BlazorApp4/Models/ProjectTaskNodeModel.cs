@@ -17,11 +17,11 @@ namespace BlazorApp4.Models
         public string? TaskSequence { get; set; }
         public int? TaskSequenceInt {
             get {
-                int myVal = 0;
+                int sequence = 0;
                 // Non-numeric, empty or null sequences give null rather than 0.
-                if (int.TryParse(TaskSequence, out myVal))
+                if (int.TryParse(TaskSequence, out sequence))
                 {
-                    return myVal;
+                    return sequence;
                 }
                 else
                 {

@@ -127,9 +127,8 @@ namespace BlazorApp4.Pages
         private async Task GetNetworksStock()
         {
             IsLoading = true;
-            var x = await client.GetNetworksStock();
             // Products are sorted by name so the dropdown lists them alphabetically.
-            NetworkStockSummary = x.OrderBy(p => p.StockProductName).ToList();
+            NetworkStockSummary = (await client.GetNetworksStock()).OrderBy(p => p.StockProductName).ToList();
             NetworkStockGroups = NetworkStockSummary.SelectMany(p => p.NetworksStockGroups).Distinct().OrderBy(p => p).ToList();
             IsLoading = false;
             StateHasChanged();
