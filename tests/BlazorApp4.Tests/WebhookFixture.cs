@@ -21,11 +21,20 @@ public static class WebhookFixture
         // that made it, while over loopback it can, and a page's async void reload would then run ahead of the event.
         app.Use(async (context, next) =>
         {
-            await Task.Delay(30);
-            if (Answer is { } answer && context.Request.Path.Value!.Contains(answer.Path))
-                await answer.Reply(context);
-            else
-                await next();
+            Interlocked.Increment(ref Begun);
+            Interlocked.Increment(ref Unanswered);
+            try
+            {
+                await Task.Delay(30);
+                if (Answer is { } answer && context.Request.Path.Value!.Contains(answer.Path))
+                    await answer.Reply(context);
+                else
+                    await next();
+            }
+            finally
+            {
+                Interlocked.Decrement(ref Unanswered);
+            }
         });
         app.StartAsync().GetAwaiter().GetResult();
         return app;
@@ -44,6 +53,11 @@ public static class WebhookFixture
         context.Abort();
         return Task.CompletedTask;
     }
+
+    /// <summary>
+    /// Webhook calls begun, and those not yet answered: a page has settled only when neither moves.
+    /// </summary>
+    public static int Begun, Unanswered;
 
     public static string Url => server.Value.Urls.First() + "/webhook/";
 
@@ -134,15 +148,19 @@ public abstract class PageTest : BunitContext
     }
 
     /// <summary>
-    /// Waits until the page stops re-rendering, so that a click reaches the handlers of its last render.
+    /// Waits until the page stops re-rendering and calling webhooks, and what the last answer set off has had its
+    /// time, so that a click reaches the handlers of its last render and no load that renders nothing on its way,
+    /// as a chain of awaited calls, lands after it.
     /// </summary>
     protected static void Settle<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
     {
-        int renders;
+        int renders, calls, unanswered;
         do
         {
             renders = page.RenderCount;
+            calls = WebhookFixture.Begun;
+            unanswered = WebhookFixture.Unanswered;
             Thread.Sleep(600);
-        } while (renders != page.RenderCount);
+        } while (renders != page.RenderCount || calls != WebhookFixture.Begun || unanswered + WebhookFixture.Unanswered > 0);
     }
 }
