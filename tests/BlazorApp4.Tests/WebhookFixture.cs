@@ -101,12 +101,16 @@ public abstract class PageTest : BunitContext
 
     /// <summary>
     /// Waits for the page's webhook calls to land and the assertion to hold, then for the renderer to be free:
-    /// the assertion is checked inside a render, and an event raised before that work ends would be queued behind it.
+    /// the assertion is checked inside a render, and an event raised before that work ends would be queued behind it,
+    /// so that bUnit's Click or Change returns before its handler has run. The renderer is free once an empty action
+    /// runs on this thread: one queued behind other work is marked done a moment before the queue itself is.
     /// </summary>
     protected static void Until<T>(IRenderedComponent<T> page, Action assertion) where T : Microsoft.AspNetCore.Components.IComponent
     {
         page.WaitForAssertion(assertion, TimeSpan.FromSeconds(10));
-        page.InvokeAsync(() => { }).Wait();
+        var ranOn = 0;
+        while (ranOn != Environment.CurrentManagedThreadId)
+            page.InvokeAsync(() => ranOn = Environment.CurrentManagedThreadId).Wait();
     }
 
     /// <summary>
