@@ -47,6 +47,9 @@ public class DeliverableWizardTests : PageTest
         var page = Render<DeliverableWizard>(p => { p.Add(x => x.ProjectId, 3001); parameters?.Invoke(p); });
         Until(page, () => Assert.Contains("Structured cabling", page.Markup));
         Until(page, () => Assert.Equal(2, page.FindAll(".deliverable-title").Count(t => t.GetAttribute("value") is "Firewall deployment" or "Project management")));
+        // The deliverable types, templates, agents and project teams load one after another and show only in the new
+        // deliverable's dialog, so the page's own list of the teams, which come last, tells when they are in.
+        Until(page, () => Assert.NotEmpty((IEnumerable<object>)typeof(DeliverableWizard).GetProperty("Teams", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page.Instance)));
         Settle(page);
         return page;
     }
