@@ -154,7 +154,8 @@ public abstract class PageTest : BunitContext
     /// <summary>
     /// Waits until the page stops re-rendering and calling webhooks, and what the last answer set off has had its
     /// time, so that a click reaches the handlers of its last render and no load that renders nothing on its way,
-    /// as a chain of awaited calls, lands after it.
+    /// as a chain of awaited calls, lands after it while the page handles each answer within that time. It sees a call
+    /// only at the stand-in: a test that needs such a load waits for what it sets (the deliverable wizard's Open).
     /// </summary>
     protected static void Settle<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent
     {
