@@ -40,8 +40,7 @@ namespace BlazorApp4.Pages
         {
             IsLoading = true;
 
-            var modelData = await client.GetPicklistDetails(PickListId);
-            Data = modelData.ToList();
+            Data = (await client.GetPicklistDetails(PickListId)).ToList();
 
             IsLoading = false;
             StateHasChanged();
@@ -77,7 +76,7 @@ namespace BlazorApp4.Pages
                 foreach (var column in columns)
                 {
                     builder.OpenElement(12, "th");
-                    builder.AddContent(13, column.ToString());
+                    builder.AddContent(13, column);
                     builder.CloseElement();
                 }
                 builder.CloseElement();

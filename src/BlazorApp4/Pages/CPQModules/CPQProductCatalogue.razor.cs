@@ -51,9 +51,7 @@ namespace BlazorApp4.Pages.CPQModules
 			// Only the first parentless product becomes the root; others are dropped. With none,
 			// rootProduct is null and the lookup below throws.
 			var rootProduct = flatProducts.FirstOrDefault(p => p.ParentId == null);
-			var rootNode = productMap[rootProduct.Id];
-
-			return rootNode;
+			return productMap[rootProduct.Id];
 		}
 	}
 }

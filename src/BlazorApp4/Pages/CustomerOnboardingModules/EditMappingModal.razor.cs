@@ -93,7 +93,7 @@ namespace BlazorApp4.Pages.CustomerOnboardingModules
             // The delegate is made from internalModal at render time. On the first render the
             // reference is not yet captured, so this would dereference null. It relies on the
             // footer template not running until the modal is shown.
-            builder.AddComponentParameter(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(internalModal.HideAsync)));
+            builder.AddComponentParameter(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, internalModal.HideAsync));
             builder.AddComponentParameter(36, "ChildContent", new RenderFragment(content => content.AddContent(37, "Cancel")));
             builder.CloseComponent();
         }

@@ -147,7 +147,7 @@ namespace BlazorApp4.Pages.CustomerOnboardingModules
         {
             builder.OpenComponent<Button>(53);
             builder.AddComponentParameter(54, "Color", ButtonColor.Secondary);
-            builder.AddComponentParameter(55, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(internalModal.HideAsync)));
+            builder.AddComponentParameter(55, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, internalModal.HideAsync));
             builder.AddComponentParameter(56, "ChildContent", new RenderFragment(content => content.AddContent(57, "Close")));
             builder.CloseComponent();
         }
@@ -229,7 +229,7 @@ namespace BlazorApp4.Pages.CustomerOnboardingModules
             editingMapping.MappingValue = mapping.MappingValue;
             editingMapping.SiteId = mapping.SiteId;
             editingMapping.AssetType = mapping.AssetType;
-            await (editMappingModal).ShowAsync();
+            await editMappingModal.ShowAsync();
         }
 
         private async Task DeleteMapping(Mapping mapping)
