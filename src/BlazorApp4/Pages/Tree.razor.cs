@@ -204,10 +204,10 @@ using Blazor.Diagrams.Options;
             {
                 string priorTaskSequence = deliverable.Tasks.Where(p => p.TaskSequenceInt < node.TaskSequenceInt).OrderByDescending(p => p.TaskSequenceInt)?.FirstOrDefault()?.TaskSequence ?? "0";
 
-                foreach (var nextNode in deliverable.Tasks.Where(p => p.TaskSequence == priorTaskSequence))
+                foreach (var priorNode in deliverable.Tasks.Where(p => p.TaskSequence == priorTaskSequence))
                 {
                     var from = node.GetPort(PortAlignment.Left);
-                    var to = nextNode.GetPort(PortAlignment.Right);
+                    var to = priorNode.GetPort(PortAlignment.Right);
 
                     if (to is not null)
                     {
